@@ -2,6 +2,7 @@ using Rendanix.FileStorage.Options;
 using Furion;
 using Microsoft.Extensions.DependencyInjection;
 using OnceMi.AspNetCore.OSS;
+using Rendanix.Service;
 
 namespace Rendanix.FileStorage;
 public class Startup : AppStartup
@@ -18,6 +19,8 @@ public class Startup : AppStartup
         // yet; the provider enum's name selects the storage client.
         var ossConfig = App.GetConfig<OSSProviderOptions>("OSSProvider", true);
         services.AddOSSService(Enum.GetName(ossConfig.Provider)!, "OSSProvider");
+        services.AddSingleton<IFileStorage, LocalFileStorage>();
+        services.AddScoped<IFileService, FileService.FileService>();
 
     }
 }

@@ -396,6 +396,7 @@ namespace Rendanix.FileStorage.FileService
                 BelongId = belongId,
                 RelationId = relationId,
                 RelationName = relationName,
+                CreateTime = DateTime.Now,
             };
 
             string filePath;
@@ -443,6 +444,7 @@ namespace Rendanix.FileStorage.FileService
 
                 //保存上传的文件
                 string realFile = Path.Combine(filePath, finalName); //上传文件的真实路径
+                filePath = realFile;
 
                 //保存上传记录
                 string host = Core.CommonUtil.GetLocalhost();
