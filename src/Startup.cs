@@ -19,7 +19,14 @@ public class Startup : AppStartup
         // yet; the provider enum's name selects the storage client.
         var ossConfig = App.GetConfig<OSSProviderOptions>("OSSProvider", true);
         services.AddOSSService(Enum.GetName(ossConfig.Provider)!, "OSSProvider");
-        services.AddSingleton<IFileStorage, LocalFileStorage>();
+        if (ossConfig.IsEnable)
+        {
+            services.AddSingleton<IFileStorage, OSSFileStorage>();
+        }
+        else
+        {
+            services.AddSingleton<IFileStorage, LocalFileStorage>();
+        }
         services.AddScoped<IFileService, FileService.FileService>();
 
     }

@@ -49,6 +49,19 @@ public class AppFactory : WebApplicationFactory<Program>
         return await response.Content.ReadAsStringAsync();
     }
 
+    /// <summary>上传、预览、删除一个文件，并检查它在 storedAt 处存入、删除后不在；返回上传记录</summary>
+    public async Task<JsonElement> RoundTripAsync(Func<JsonElement, string> storedAt)
+    {
+        var bytes = NewBytes();
+        var file = await UploadAsync(bytes);
+        var client = CreateClient();
+        Assert.Equal(bytes, await File.ReadAllBytesAsync(storedAt(file)));
+        Assert.Equal(bytes, await client.GetByteArrayAsync($"/file/preview/{file.GetProperty("id")}"));
+        Assert.True((await JsonAsync(client.DeleteAsync($"/file/deleteById?id={file.GetProperty("id")}"))).GetBoolean());
+        Assert.False(File.Exists(storedAt(file)));
+        return file;
+    }
+
     public async Task<JsonElement> UploadAsync(byte[] bytes, string name = "a.txt", string type = "text/plain")
     {
         return await JsonAsync(CreateClient().PostAsync("/file/uploadFile", Form(bytes, name, type)));
