@@ -23,6 +23,10 @@ public class Startup : AppStartup
         {
             services.AddSingleton<IFileStorage, OSSFileStorage>();
         }
+        else if (App.GetConfig<bool>("SSHProvider:IsEnable"))
+        {
+            services.AddSingleton<IFileStorage, SSHFileStorage>();
+        }
         else
         {
             services.AddSingleton<IFileStorage, LocalFileStorage>();

@@ -7,9 +7,7 @@ using SqlSugar;
 
 namespace Rendanix.DataAccess.SqlSugar
 {
-    /// <summary>
-    /// 仓储
-    /// </summary>
+    /// <summary>仓储</summary>
     public interface ISqlSugarRepository<T> where T : class, new()
     {
         /// <summary>查询</summary>
@@ -34,16 +32,12 @@ namespace Rendanix.DataAccess.SqlSugar
         Task<bool> UpdateAsync(Expression<Func<T, T>> columns, Expression<Func<T, bool>> whereExpression, bool ignoreNullColumns = true, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>
-    /// 仓储实现
-    /// </summary>
+    /// <summary>仓储实现</summary>
     public class SqlSugarRepository<T> : ISqlSugarRepository<T> where T : class, new()
     {
         private readonly SqlSugarScope _db;
 
-        /// <summary>
-        /// 构造函数
-        /// </summary>
+        /// <summary>构造函数</summary>
         public SqlSugarRepository(SqlSugarScope db)
         {
             _db = db;
@@ -104,9 +98,7 @@ namespace Rendanix.DataAccess.SqlSugar
         }
     }
 
-    /// <summary>
-    /// 分页扩展
-    /// </summary>
+    /// <summary>分页扩展</summary>
     public static class PagedQueryableExtensions
     {
         /// <summary>取一页并映射为 TResult</summary>

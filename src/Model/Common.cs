@@ -1,8 +1,6 @@
 namespace Rendanix.Model
 {
-    /// <summary>
-    /// 分页结果
-    /// </summary>
+    /// <summary>分页结果</summary>
     public class PagedList<T>
     {
         /// <summary>页码</summary>
@@ -15,9 +13,7 @@ namespace Rendanix.Model
         public List<T> Items { get; set; } = new();
     }
 
-    /// <summary>
-    /// 错误码
-    /// </summary>
+    /// <summary>错误码</summary>
     public enum ErrorCode
     {
         /// <summary>文件不存在</summary>
@@ -34,33 +30,25 @@ namespace Rendanix.Model
         D0077
     }
 
-    /// <summary>
-    /// 租户实体
-    /// </summary>
+    /// <summary>租户实体</summary>
     public interface ITenantId
     {
         /// <summary>租户Id</summary>
         long TenantId { get; set; }
     }
 
-    /// <summary>
-    /// 机构
-    /// </summary>
+    /// <summary>机构</summary>
     public interface IOrganization
     {
     }
 
-    /// <summary>
-    /// 系统表标记
-    /// </summary>
+    /// <summary>系统表标记</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class SysTableAttribute : Attribute
     {
     }
 
-    /// <summary>
-    /// 所属机构字段标记
-    /// </summary>
+    /// <summary>所属机构字段标记</summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class OwnerOrganizationAttribute : Attribute
     {

@@ -1,8 +1,6 @@
 namespace Rendanix.Model
 {
-    /// <summary>
-    /// 文件信息
-    /// </summary>
+    /// <summary>文件信息</summary>
     public interface IFileItem
     {
         /// <summary>主键</summary>
@@ -17,9 +15,7 @@ namespace Rendanix.Model
         string? Url { get; }
     }
 
-    /// <summary>
-    /// 文件信息
-    /// </summary>
+    /// <summary>文件信息</summary>
     public class FileItem : IFileItem
     {
         /// <summary>主键</summary>

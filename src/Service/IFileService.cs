@@ -4,9 +4,7 @@ using Rendanix.Model.Request;
 
 namespace Rendanix.Service
 {
-    /// <summary>
-    /// 文件服务
-    /// </summary>
+    /// <summary>文件服务</summary>
     public interface IFileService
     {
         /// <summary>获取文件分页列表</summary>

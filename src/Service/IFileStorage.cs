@@ -1,8 +1,6 @@
 namespace Rendanix.Service
 {
-    /// <summary>
-    /// 文件存储
-    /// </summary>
+    /// <summary>文件存储</summary>
     public interface IFileStorage
     {
         /// <summary>写入文件</summary>

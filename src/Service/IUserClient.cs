@@ -1,8 +1,6 @@
 namespace Rendanix.Service
 {
-    /// <summary>
-    /// 用户服务客户端
-    /// </summary>
+    /// <summary>用户服务客户端</summary>
     public interface IUserClient
     {
         /// <summary>设置当前用户头像</summary>

@@ -3,9 +3,7 @@ using Rendanix.Service;
 
 namespace Rendanix.FileStorage
 {
-    /// <summary>
-    /// 本地存储：相对路径取自站点根目录，绝对路径照用
-    /// </summary>
+    /// <summary>本地存储：相对路径取自站点根目录，绝对路径照用</summary>
     public class LocalFileStorage : IFileStorage
     {
         /// <inheritdoc />

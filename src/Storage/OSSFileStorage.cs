@@ -5,17 +5,13 @@ using Rendanix.Service;
 
 namespace Rendanix.FileStorage
 {
-    /// <summary>
-    /// OSS 存储：对象放在配置的桶中，客户端为按提供者名称注册的 OSS 服务
-    /// </summary>
+    /// <summary>OSS 存储：对象放在配置的桶中，客户端为按提供者名称注册的 OSS 服务</summary>
     public class OSSFileStorage : IFileStorage
     {
         private readonly IOSSService _ossService;
         private readonly string _bucket;
 
-        /// <summary>
-        /// 构造函数
-        /// </summary>
+        /// <summary>构造函数</summary>
         public OSSFileStorage(IServiceProvider serviceProvider, IOptions<OSSProviderOptions> options)
         {
             _ossService = serviceProvider.GetRequiredKeyedService<IOSSService>(Enum.GetName(options.Value.Provider));

@@ -3,9 +3,7 @@ using System.Security.Cryptography;
 
 namespace Aliyun.OSS.Util
 {
-    /// <summary>
-    /// OSS 工具
-    /// </summary>
+    /// <summary>OSS 工具</summary>
     public static class OssUtils
     {
         /// <summary>流中前 partSize 字节的 MD5，Base64 编码</summary>

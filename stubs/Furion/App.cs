@@ -7,9 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Furion
 {
-    /// <summary>
-    /// 全局应用对象
-    /// </summary>
+    /// <summary>全局应用对象</summary>
     public static class App
     {
         internal static readonly HttpContextAccessor HttpContextAccessor = new();
@@ -26,9 +24,7 @@ namespace Furion
         }
     }
 
-    /// <summary>
-    /// 模块启动类：Inject 时调用其 ConfigureServices
-    /// </summary>
+    /// <summary>模块启动类：Inject 时调用其 ConfigureServices</summary>
     public abstract class AppStartup
     {
     }
@@ -36,9 +32,7 @@ namespace Furion
 
 namespace Microsoft.AspNetCore.Builder
 {
-    /// <summary>
-    /// 框架注入
-    /// </summary>
+    /// <summary>框架注入</summary>
     public static class InjectWebApplicationBuilderExtensions
     {
         /// <summary>设置 App 并执行每个 AppStartup 的 ConfigureServices</summary>

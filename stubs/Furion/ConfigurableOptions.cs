@@ -3,9 +3,7 @@ using Furion.ConfigurableOptions;
 
 namespace Furion.ConfigurableOptions
 {
-    /// <summary>
-    /// 可配置选项：绑定到类名去掉 Options 后缀的配置节
-    /// </summary>
+    /// <summary>可配置选项：绑定到类名去掉 Options 后缀的配置节</summary>
     public interface IConfigurableOptions
     {
     }
@@ -13,9 +11,7 @@ namespace Furion.ConfigurableOptions
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    /// <summary>
-    /// 可配置选项注册
-    /// </summary>
+    /// <summary>可配置选项注册</summary>
     public static class ConfigurableOptionsServiceCollectionExtensions
     {
         /// <summary>注册选项并绑定配置节</summary>

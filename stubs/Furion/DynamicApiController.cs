@@ -11,16 +11,12 @@ using Microsoft.AspNetCore.Mvc.Routing;
 
 namespace Furion.DynamicApiController
 {
-    /// <summary>
-    /// 动态 API 控制器标记
-    /// </summary>
+    /// <summary>动态 API 控制器标记</summary>
     public interface IDynamicApiController
     {
     }
 
-    /// <summary>
-    /// 接口描述设置
-    /// </summary>
+    /// <summary>接口描述设置</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
     public sealed class ApiDescriptionSettingsAttribute : Attribute
     {
@@ -36,9 +32,7 @@ namespace Furion.DynamicApiController
         public int Order { get; set; }
     }
 
-    /// <summary>
-    /// 把动态 API 类识别为控制器
-    /// </summary>
+    /// <summary>把动态 API 类识别为控制器</summary>
     public class DynamicApiControllerFeatureProvider : ControllerFeatureProvider
     {
         /// <inheritdoc />
@@ -49,9 +43,7 @@ namespace Furion.DynamicApiController
         }
     }
 
-    /// <summary>
-    /// 动态 API 路由、谓词与绑定约定
-    /// </summary>
+    /// <summary>动态 API 路由、谓词与绑定约定</summary>
     public class DynamicApiControllerConvention : IApplicationModelConvention
     {
         /// <inheritdoc />
@@ -91,9 +83,7 @@ namespace Furion.DynamicApiController
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    /// <summary>
-    /// 动态 API 注册
-    /// </summary>
+    /// <summary>动态 API 注册</summary>
     public static class DynamicApiControllerMvcBuilderExtensions
     {
         /// <summary>注册动态 API 控制器</summary>

@@ -5,9 +5,7 @@ using Microsoft.AspNetCore.StaticFiles;
 
 namespace Furion.Extensions
 {
-    /// <summary>
-    /// 常用扩展
-    /// </summary>
+    /// <summary>常用扩展</summary>
     public static class CommonExtensions
     {
         private static readonly FileExtensionContentTypeProvider _contentTypeProvider = new();

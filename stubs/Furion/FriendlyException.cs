@@ -5,9 +5,7 @@ using Microsoft.AspNetCore.Mvc.Filters;
 
 namespace Furion.FriendlyException
 {
-    /// <summary>
-    /// 友好异常
-    /// </summary>
+    /// <summary>友好异常</summary>
     public class AppFriendlyException : Exception
     {
         /// <summary>构造函数</summary>
@@ -16,9 +14,7 @@ namespace Furion.FriendlyException
         }
     }
 
-    /// <summary>
-    /// 抛出友好异常
-    /// </summary>
+    /// <summary>抛出友好异常</summary>
     public static class Oops
     {
         /// <summary>以消息创建异常</summary>
@@ -27,9 +23,7 @@ namespace Furion.FriendlyException
         public static AppFriendlyException Oh(Enum errorCode) => new(errorCode.ToString());
     }
 
-    /// <summary>
-    /// 把友好异常转为 HTTP 400
-    /// </summary>
+    /// <summary>把友好异常转为 HTTP 400</summary>
     public class FriendlyExceptionFilter : IExceptionFilter
     {
         /// <inheritdoc />
@@ -45,9 +39,7 @@ namespace Furion.FriendlyException
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    /// <summary>
-    /// 友好异常注册
-    /// </summary>
+    /// <summary>友好异常注册</summary>
     public static class FriendlyExceptionMvcBuilderExtensions
     {
         /// <summary>注册友好异常过滤器</summary>

@@ -12,9 +12,7 @@ namespace OnceMi.AspNetCore.OSS
         Minio
     }
 
-    /// <summary>
-    /// OSS 配置
-    /// </summary>
+    /// <summary>OSS 配置</summary>
     public class OSSOptions
     {
         /// <summary>提供者</summary>
@@ -25,9 +23,7 @@ namespace OnceMi.AspNetCore.OSS
         public bool IsEnableHttps { get; set; }
     }
 
-    /// <summary>
-    /// 对象存储客户端
-    /// </summary>
+    /// <summary>对象存储客户端</summary>
     public interface IOSSService
     {
         /// <summary>上传对象</summary>
@@ -40,9 +36,7 @@ namespace OnceMi.AspNetCore.OSS
         Task<bool> RemoveObjectAsync(string bucketName, string objectName, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>
-    /// 以本机文件夹为桶的对象存储
-    /// </summary>
+    /// <summary>以本机文件夹为桶的对象存储</summary>
     public class FolderOSSService : IOSSService
     {
         private readonly string _root;
@@ -83,9 +77,7 @@ namespace OnceMi.AspNetCore.OSS
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    /// <summary>
-    /// OSS 注册
-    /// </summary>
+    /// <summary>OSS 注册</summary>
     public static class OSSServiceCollectionExtensions
     {
         /// <summary>以名称注册 OSS 客户端，配置取自 section</summary>

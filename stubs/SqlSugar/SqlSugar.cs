@@ -20,7 +20,6 @@ namespace SqlSugar
     }
 
     /// <summary>表</summary>
-    [AttributeUsage(AttributeTargets.Class)]
     public class SugarTable : Attribute
     {
         public SugarTable(string? tableName)
@@ -30,7 +29,6 @@ namespace SqlSugar
     }
 
     /// <summary>索引</summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class SugarIndex : Attribute
     {
         public SugarIndex(string indexName, string fieldName, OrderByType sortType)
@@ -39,7 +37,6 @@ namespace SqlSugar
     }
 
     /// <summary>导航属性</summary>
-    [AttributeUsage(AttributeTargets.Property)]
     public class Navigate : Attribute
     {
         public Navigate(NavigateType navigateType, string name)
@@ -48,7 +45,6 @@ namespace SqlSugar
     }
 
     /// <summary>列</summary>
-    [AttributeUsage(AttributeTargets.Property)]
     public class SugarColumn : Attribute
     {
         public string? ColumnName { get; set; }
@@ -67,9 +63,7 @@ namespace SqlSugar
         public static string MergeString(params string?[] values) => string.Concat(values);
     }
 
-    /// <summary>
-    /// 数据库（内存）
-    /// </summary>
+    /// <summary>数据库（内存）</summary>
     public class SqlSugarScope
     {
         private readonly ConcurrentDictionary<Type, object> _tables = new();
@@ -88,9 +82,7 @@ namespace SqlSugar
         public SugarQueryable<T> Queryable<T>() => new(Table<T>().Values);
     }
 
-    /// <summary>
-    /// 查询（对表的快照求值）
-    /// </summary>
+    /// <summary>查询（对表的快照求值）</summary>
     public class SugarQueryable<T>
     {
         private readonly IEnumerable<T> _rows;

@@ -8,9 +8,7 @@ using Microsoft.AspNetCore.Mvc.Testing;
 
 namespace Rendanix.FileStorage.Tests;
 
-/// <summary>
-/// 以测试配置启动的程序，站点根目录在临时目录
-/// </summary>
+/// <summary>以测试配置启动的程序，站点根目录在临时目录</summary>
 public class AppFactory : WebApplicationFactory<Program>
 {
     public string WebRoot { get; } = Directory.CreateTempSubdirectory().FullName;

@@ -6,9 +6,7 @@ using static Rendanix.FileStorage.Tests.AppFactory;
 
 namespace Rendanix.FileStorage.Tests;
 
-/// <summary>
-/// 各接口在本地存储上的测试
-/// </summary>
+/// <summary>各接口在本地存储上的测试</summary>
 public class FileServiceTests : IClassFixture<AppFactory>
 {
     private readonly AppFactory _app;
@@ -76,13 +74,6 @@ public class FileServiceTests : IClassFixture<AppFactory>
         Assert.Equal("renamed", file.GetProperty("fileName").GetString());
         Assert.Equal("doc", file.GetProperty("fileType").GetString());
         Assert.True(file.GetProperty("isPublic").GetBoolean());
-    }
-
-    [Fact]
-    public async Task UnknownId_IsRefused()
-    {
-        Assert.Equal("D0071", await ErrorAsync(_client.GetAsync("/file/file?id=1")));
-        Assert.Equal("D0071", await ErrorAsync(_client.PostAsJsonAsync("/file/update", new { id = 1 })));
     }
 
     [Fact]

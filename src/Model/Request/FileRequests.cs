@@ -2,9 +2,7 @@ using Microsoft.AspNetCore.Http;
 
 namespace Rendanix.Model.Request
 {
-    /// <summary>
-    /// 分页请求
-    /// </summary>
+    /// <summary>分页请求</summary>
     public class PageRequest
     {
         /// <summary>页码，从 1 起</summary>
@@ -13,9 +11,7 @@ namespace Rendanix.Model.Request
         public int PageSize { get; set; } = 20;
     }
 
-    /// <summary>
-    /// 文件分页请求
-    /// </summary>
+    /// <summary>文件分页请求</summary>
     public class PageFileRequest : PageRequest
     {
         /// <summary>文件名称</summary>
@@ -26,9 +22,7 @@ namespace Rendanix.Model.Request
         public DateTime? EndTime { get; set; }
     }
 
-    /// <summary>
-    /// 上传文件的公共参数
-    /// </summary>
+    /// <summary>上传文件的公共参数</summary>
     public class UploadRequestBase
     {
         /// <summary>存储路径，空则用配置</summary>
@@ -45,18 +39,14 @@ namespace Rendanix.Model.Request
         public long RelationId { get; set; }
     }
 
-    /// <summary>
-    /// 上传文件
-    /// </summary>
+    /// <summary>上传文件</summary>
     public class FileUploadRequest : UploadRequestBase
     {
         /// <summary>文件</summary>
         public IFormFile? File { get; set; }
     }
 
-    /// <summary>
-    /// 上传 Base64 文件
-    /// </summary>
+    /// <summary>上传 Base64 文件</summary>
     public class UploadFileRequest : UploadRequestBase
     {
         /// <summary>Base64 内容</summary>
@@ -67,18 +57,14 @@ namespace Rendanix.Model.Request
         public string? ContentType { get; set; }
     }
 
-    /// <summary>
-    /// 上传多个文件
-    /// </summary>
+    /// <summary>上传多个文件</summary>
     public class UploadFilesRequest : UploadRequestBase
     {
         /// <summary>文件</summary>
         public List<IFormFile>? Files { get; set; }
     }
 
-    /// <summary>
-    /// 更新文件
-    /// </summary>
+    /// <summary>更新文件</summary>
     public class UpdateFileRequest
     {
         /// <summary>主键</summary>
@@ -91,18 +77,14 @@ namespace Rendanix.Model.Request
         public bool IsPublic { get; set; }
     }
 
-    /// <summary>
-    /// 按主键查询
-    /// </summary>
+    /// <summary>按主键查询</summary>
     public class GetRequest
     {
         /// <summary>主键</summary>
         public long Id { get; set; }
     }
 
-    /// <summary>
-    /// 按关联对象查询附件
-    /// </summary>
+    /// <summary>按关联对象查询附件</summary>
     public class RelationQueryRequest
     {
         /// <summary>关联对象Id</summary>
