@@ -1,5 +1,7 @@
 using Microsoft.Extensions.FileProviders;
 using Rendanix.DataAccess.SqlSugar;
+using Rendanix.Service;
+using Rendanix.UserService;
 using SqlSugar;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -7,6 +9,7 @@ builder.Inject();
 builder.Services.AddControllers().AddDynamicApiControllers().AddFriendlyException();
 builder.Services.AddSingleton<SqlSugarScope>();
 builder.Services.AddScoped(typeof(ISqlSugarRepository<>), typeof(SqlSugarRepository<>));
+builder.Services.AddSingleton<IUserClient, MemoryUserClient>();
 
 var app = builder.Build();
 // 本地存储的链接指向站点根目录，目录不存在时创建

@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
 using Rendanix.Service;
+using Rendanix.UserService;
 using static Rendanix.FileStorage.Tests.AppFactory;
 
 namespace Rendanix.FileStorage.Tests;
@@ -128,6 +129,17 @@ public class FileServiceTests : IClassFixture<AppFactory>
         var url = Url(await _app.UploadAsync(bytes));
         using var scope = _app.Services.CreateScope();
         Assert.Equal(bytes, await scope.ServiceProvider.GetRequiredService<IFileService>().ReadBytesAsync(url));
+    }
+
+    [Theory]
+    [InlineData("uploadAvatar")]
+    [InlineData("uploadSignature")]
+    public async Task UploadAvatarAndSignature_SetImageOnUser_RefuseOtherFiles(string route)
+    {
+        var file = await JsonAsync(_client.PostAsync($"/file/{route}", Form(NewBytes(), "me.png", "image/png")));
+        var user = (MemoryUserClient)_app.Services.GetRequiredService<IUserClient>();
+        Assert.Equal(Url(file), route == "uploadAvatar" ? user.AvatarUrl : user.SignatureUrl);
+        Assert.Equal("D0074", await ErrorAsync(_client.PostAsync($"/file/{route}", Form(NewBytes()))));
     }
 
     [Fact]
