@@ -18,9 +18,10 @@ namespace Rendanix.FileStorage
         /// <inheritdoc />
         public async Task<bool> WriteAsync(string path, byte[] bytes, CancellationToken cancellationToken = default)
         {
+            path = RemotePath(path);
             using var client = await ConnectAsync(cancellationToken);
             var folder = string.Empty;
-            foreach (var name in RemotePath(path).Split('/', StringSplitOptions.RemoveEmptyEntries).SkipLast(1))
+            foreach (var name in path.Split('/', StringSplitOptions.RemoveEmptyEntries).SkipLast(1))
             {
                 folder += "/" + name;
                 if (!await client.ExistsAsync(folder, cancellationToken))
@@ -28,7 +29,7 @@ namespace Rendanix.FileStorage
                     await client.CreateDirectoryAsync(folder, cancellationToken);
                 }
             }
-            await client.UploadFileAsync(new MemoryStream(bytes), RemotePath(path), cancellationToken);
+            await client.UploadFileAsync(new MemoryStream(bytes), path, cancellationToken);
             return true;
         }
 
@@ -44,12 +45,13 @@ namespace Rendanix.FileStorage
         /// <inheritdoc />
         public async Task<bool> DeleteAsync(string path, CancellationToken cancellationToken = default)
         {
+            path = RemotePath(path);
             using var client = await ConnectAsync(cancellationToken);
-            if (!await client.ExistsAsync(RemotePath(path), cancellationToken))
+            if (!await client.ExistsAsync(path, cancellationToken))
             {
                 return false;
             }
-            await client.DeleteFileAsync(RemotePath(path), cancellationToken);
+            await client.DeleteFileAsync(path, cancellationToken);
             return true;
         }
 

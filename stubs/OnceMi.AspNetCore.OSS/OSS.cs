@@ -50,7 +50,7 @@ namespace OnceMi.AspNetCore.OSS
         /// <inheritdoc />
         public async Task<bool> PutObjectAsync(string bucketName, string objectName, Stream data, CancellationToken cancellationToken = default)
         {
-            var path = Path.Combine(_root, bucketName, objectName);
+            var path = ObjectPath(bucketName, objectName);
             Directory.CreateDirectory(Path.GetDirectoryName(path)!);
             await using var file = File.Create(path);
             await data.CopyToAsync(file, cancellationToken);
@@ -60,18 +60,20 @@ namespace OnceMi.AspNetCore.OSS
         /// <inheritdoc />
         public async Task GetObjectAsync(string bucketName, string objectName, Action<Stream> callback, CancellationToken cancellationToken = default)
         {
-            await using var file = File.OpenRead(Path.Combine(_root, bucketName, objectName));
+            await using var file = File.OpenRead(ObjectPath(bucketName, objectName));
             callback(file);
         }
 
         /// <inheritdoc />
         public Task<bool> RemoveObjectAsync(string bucketName, string objectName, CancellationToken cancellationToken = default)
         {
-            var path = Path.Combine(_root, bucketName, objectName);
+            var path = ObjectPath(bucketName, objectName);
             var exists = File.Exists(path);
             File.Delete(path);
             return Task.FromResult(exists);
         }
+
+        private string ObjectPath(string bucketName, string objectName) => Path.Combine(_root, bucketName, objectName);
     }
 }
 
