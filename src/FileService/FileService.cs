@@ -369,6 +369,12 @@ namespace Rendanix.FileStorage.FileService
             {
                 throw Oops.Oh(ErrorCode.D0074);
             }
+            //后缀对应的内容类型也须允许，免得网页、脚本等以活动内容送出
+            var suffixType = suffix.ContentType();
+            if (!string.IsNullOrWhiteSpace(suffixType) && !_uploadOptions.ContentType.Contains(suffixType))
+            {
+                throw Oops.Oh(ErrorCode.D0074);
+            }
 
             //存储路径
             var path = string.IsNullOrWhiteSpace(savePath) ? _uploadOptions.Path : savePath;
@@ -425,6 +431,7 @@ namespace Rendanix.FileStorage.FileService
             {
                 // Linux File Path
                 filePath = (path.StartsWith('/') ? path : '/' + path) + "/" + finalName;
+                newFile.Url = $"/file/preview/{newFile.Id}";
             }
             else
             {

@@ -146,6 +146,7 @@ public class FileServiceTests : IClassFixture<AppFactory>
     public async Task Upload_RefusesContentTypeSizeAndParentPath()
     {
         Assert.Equal("D0072:text/html", await ErrorAsync(_client.PostAsync("/file/uploadFile", Form(NewBytes(), "a.html", "text/html"))));
+        Assert.Equal("D0074", await ErrorAsync(_client.PostAsync("/file/uploadFile", Form(NewBytes(), "a.html"))));
         Assert.StartsWith("D0073", await ErrorAsync(_client.PostAsync("/file/uploadFile", Form(new byte[5 * 1024]))));
         var form = Form(NewBytes());
         form.Add(new StringContent("../outside"), "path");

@@ -45,6 +45,7 @@ public class SshStoreTests(SshAppFactory app) : IClassFixture<SshAppFactory>
     [SshFact]
     public async Task Upload_GoesToTheServer_UnderRoot()
     {
-        await app.RoundTripAsync(f => $"/{f.GetProperty("filePath").GetString()}/{f.GetProperty("id")}.txt");
+        var file = await app.RoundTripAsync(f => $"/{f.GetProperty("filePath").GetString()}/{f.GetProperty("id")}.txt");
+        Assert.Equal($"/file/preview/{file.GetProperty("id")}", file.GetProperty("url").GetString());
     }
 }
