@@ -289,7 +289,7 @@ namespace Rendanix.FileStorage.FileService
         public virtual async Task<bool> DeleteByIdAsync([FromQuery] long id, CancellationToken cancellationToken = default)
         {
             var file = await _repository.GetByIdAsync(id, cancellationToken);
-            return await DeleteAAsync(file, cancellationToken);
+            return await DeleteAsync(file, cancellationToken);
         }
 
         /// <inheritdoc />
@@ -302,7 +302,7 @@ namespace Rendanix.FileStorage.FileService
             {
                 file = await _repository.GetByIdAsync(id, cancellationToken);
             }
-            return await DeleteAAsync(file, cancellationToken);
+            return await DeleteAsync(file, cancellationToken);
         }
 
         #region private
@@ -493,7 +493,7 @@ namespace Rendanix.FileStorage.FileService
 
         /// <inheritdoc />
         [NonAction]
-        protected virtual async Task<bool> DeleteAAsync(IFileItem? file, CancellationToken cancellationToken = default)
+        protected virtual async Task<bool> DeleteAsync(IFileItem? file, CancellationToken cancellationToken = default)
         {
             var result = false;
             if (file == null)
