@@ -183,8 +183,8 @@ namespace Rendanix.FileStorage.FileService
         [HttpPost]
         public virtual async Task<bool> UpdateFileAsync(UpdateFileRequest request, CancellationToken cancellationToken = default)
         {
-            var isExit = await _repository.IsAnyAsync(u => u.Id == request.Id, cancellationToken);
-            if (!isExit)
+            var isExist = await _repository.IsAnyAsync(u => u.Id == request.Id, cancellationToken);
+            if (!isExist)
             {
                 throw Oops.Oh(ErrorCode.D0071);
             }
