@@ -326,8 +326,6 @@ namespace Rendanix.FileStorage.FileService
                 {
                     fileMd5 = OssUtils.ComputeContentMd5(stream, stream.Length);
                 }
-                //文件大小字符串
-                var strSizeKb = size.ToString();
                 var sysFile = await _repository.GetFirstAsync(u => u.FileMd5 == fileMd5 && u.SizeKb == size, cancellationToken);
                 if (sysFile != null)
                 {
