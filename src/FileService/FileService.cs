@@ -265,7 +265,7 @@ namespace Rendanix.FileStorage.FileService
                      .WhereIF(request.RelationId is not null && request.RelationId > 0, m => m.RelationId == request.RelationId)
                      .WhereIF(request.BelongId is not null && request.BelongId > 0, m => m.BelongId == request.BelongId)
                      .WhereIF(!string.IsNullOrWhiteSpace(request.RelationName), m => m.RelationName == request.RelationName)
-                     .WhereIF(!string.IsNullOrWhiteSpace(request.FileTypes), m => request.GetFileTypeBS().Contains(m.FileType))
+                     .WhereIF(!string.IsNullOrWhiteSpace(request.FileTypes), m => request.GetFileTypeList().Contains(m.FileType))
                     .Select(m => new FileItem()
                     {
                         Id = m.Id,

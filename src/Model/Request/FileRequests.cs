@@ -96,6 +96,6 @@ namespace Rendanix.Model.Request
         /// <summary>文件类别，逗号分隔</summary>
         public string? FileTypes { get; set; }
         /// <summary>文件类别列表</summary>
-        public List<string> GetFileTypeBS() => (FileTypes ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
+        public List<string> GetFileTypeList() => (FileTypes ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
     }
 }
